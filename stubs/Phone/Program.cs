@@ -116,7 +116,11 @@ namespace Phone
             int vNumber;
             if (vWords[0] == "back")
             {
-                gApp.MainPage.SendBackButtonPressed();
+                // As on Android, a back press that the app leaves unhandled closes it.
+                if (!gApp.MainPage.SendBackButtonPressed())
+                {
+                    CloseApp();
+                }
             }
             else if (vWords[0] == "open" && gWebView != null && vWords.Length > 1)
             {
