@@ -72,7 +72,7 @@ namespace I18NPortable
         /// </summary>
         public string Translate(string pKey)
         {
-            string vText = null;
+            string vText;
             if (Language != null && gTexts[Language.Locale].TryGetValue(pKey, out vText))
             {
                 return vText;
