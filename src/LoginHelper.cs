@@ -50,7 +50,12 @@ namespace FentaRel
 				UserCookieContainer = vHandler.CookieContainer;
 
 				vJson = JsonConvert.DeserializeObject<JsonResults>(vResult);
-			}).ContinueWith((task) => pCallBack.Invoke(vJson), TaskScheduler.FromCurrentSynchronizationContext());
+			}).ContinueWith((task) =>
+			{
+				vClient.Dispose();
+				// A request that fails, or an answer that isn't JSON, is shown as missing internet access.
+				pCallBack.Invoke(task.Exception == null ? vJson : null);
+			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		/// <summary>

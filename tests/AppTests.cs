@@ -142,12 +142,12 @@ namespace FentaRel.Tests
         }
 
         [Fact]
-        public void LoginWithNoPortalAnsweringFails()
+        public void LoginWithNoPortalAnsweringWarnsOfNoInternetAccess()
         {
             using (var vPhone = new PhoneRun(FreeUrl()))
             {
                 LogIn(vPhone, "anna", "apple");
-                vPhone.Expect("<!> Warning: Login failed [OK]");
+                vPhone.Expect("<!> Warning: No Internet access [OK]");
                 Assert.IsType<LoginActivity>(CurrentPage());
             }
         }
