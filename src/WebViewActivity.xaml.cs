@@ -24,8 +24,7 @@ namespace FentaRel
             InitializeComponent();
             gLoginManager = pLoginManager;
             gNativeHelper = pNativeHelper;
-            // Index 0 is the VersionNo item declared in the XAML.
-            ToolbarItems[0].Text = "Version: " + gNativeHelper.GetAppVersionName();
+            VersionNo.Text = "Version: " + gNativeHelper.GetAppVersionName();
             if (CrossConnectivity.Current.IsConnected)
             {
                 gCustomWV = new CookieWebView(pLoginManager, pNativeHelper, this);
