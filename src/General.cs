@@ -56,9 +56,9 @@ namespace FentaRel
         /// <summary>
         /// Replaces the container, so every stored cookie is dropped at once.
         /// </summary>
-        public static void CleanUserCookies(LoginHelper pLG)
+        public static void CleanUserCookies(LoginHelper pLoginHelper)
         {
-            pLG.UserCookieContainer = new CookieContainer();
+            pLoginHelper.UserCookieContainer = new CookieContainer();
 
         }
 
